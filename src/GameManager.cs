@@ -244,7 +244,7 @@ public class GameManager
             for (int i = 0; i < AllPlayers.Count; i++)
             {
 
-                if (GAME.instance.CurrentMode.VictoryCondition == VictoryType.Kills &&
+                if (GAME.instance.CurrentMode.VictoryCondition == eVictoryCondition.Kills &&
                     AllPlayers[i].mKills >= GAME.instance.CurrentMode.GoalScore)
                 {
                     EndMatch();

@@ -90,7 +90,7 @@ public class MeleeWeapon : Weapon
     public override void TriggerPressedAnim()
     {
         base.TriggerPressedAnim();
-        m_useTimer = Time.time + m_useTimer;
+        m_useTimer = Time.time + m_useRate;
     }
 
     public override void playUseAnim()

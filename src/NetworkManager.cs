@@ -40,7 +40,7 @@ public class NetworkManager
 		m_waitingForTimeSynch = false;
 
 		ExitGames.Client.Photon.Hashtable props = new ExitGames.Client.Photon.Hashtable();
-		props[KeyGameType] = (int)GAME.instance.CurrentMode.Type;
+		props[KeyGameType] = GAME.instance.CurrentMode.SelectionIndex;
 
 		// Push it
 		PhotonNetwork.room.SetCustomProperties(props);

@@ -101,7 +101,7 @@ public class PSK_Beam : MonoBehaviour {
 				}
 				else
 				{
-					_beam_hit_points.Add( forward * remainingLength);
+					_beam_hit_points.Add( _last_pos + forward * remainingLength);
 					break;
 				}
 			}

@@ -64,7 +64,7 @@ public class Weapon : MonoBehaviour
     public void Awake()
     {
         // Disabled in the lobby so no weapon Update runs there.
-        if (GAME.instance.CurrentState == GAME.State.Lobby)
+        if (GAME.instance.CurrentState == GameState.Menu)
         {           
             this.enabled = false;
             return;

@@ -1,0 +1,6 @@
+public enum GameType
+{
+    Solo,
+    DeathMatch,
+    Survival
+}

@@ -1,0 +1,6 @@
+public enum GraphicsMode
+{
+    Low,
+    Medium,
+    Ultra
+}

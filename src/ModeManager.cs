@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class ModeManager : MonoBehaviour
+{
+    public static GameMode currentGameMode;
+}

@@ -1,0 +1,165 @@
+using UnityEngine;
+
+/// <summary>
+/// A player's character. On its owner's client it is the local player: it reads ControlManager,
+/// drives the camera and picks up pickups.
+/// </summary>
+public class PlayerController : Character
+{
+    public static PlayerController instance;
+
+    [Tooltip("Degrees per second at full look input and sensitivity 1.")]
+    public float LookSpeed = 120f;
+    public float CrosshairRange = 200f;
+    public LayerMask CrosshairMask = -1;
+
+    private AimController m_aimController;
+    private bool m_lastAim;
+
+    protected override void Awake()
+    {
+        base.Awake();
+        MyNickname = string.IsNullOrEmpty(photonView.owner.NickName) ? "Player " + photonView.owner.ID : photonView.owner.NickName;
+        GameManager.instance.AllPlayers.Add(this);
+
+        if (!photonView.isMine)
+            return;
+
+        instance = this;
+        GameManager.instance.LocalPlayer = this;
+        GAME.instance.SpectatedCharacter = this;
+        GlobalVals.CamTrans = Camera.main ? Camera.main.transform : BulletOrigin;
+        m_aimController = GetComponentInChildren<AimController>(true);
+        PlaceAtSpawn();
+    }
+
+    void OnDestroy()
+    {
+        if (GameManager.instance)
+        {
+            GameManager.instance.AllPlayers.Remove(this);
+        }
+    }
+
+    void PlaceAtSpawn()
+    {
+        GameManager.instance.GetSpawn(MyTransform);
+        GlobalVals.CamTrans.rotation = MyTransform.rotation;
+        GlobalVals.CamTrans.position = BulletOrigin.position;
+    }
+
+    public void Respawn()
+    {
+        CancelInvoke("Respawn");
+        PlaceAtSpawn();
+        photonView.RPC("rpcRespawn", PhotonTargets.All, MyTransform.position, MyTransform.rotation);
+    }
+
+    protected override void OnDied()
+    {
+        if (photonView.isMine && GAME.instance.CurrentMode.AutoRespawn)
+        {
+            Invoke("Respawn", GAME.instance.CurrentMode.RespawnTime);
+        }
+    }
+
+    protected override void Update()
+    {
+        base.Update();
+        if (!photonView.isMine)
+            return;
+
+        ControlManager input = ControlManager.instance;
+        Weapon weapon = GetCurrentWeapon();
+        bool alive = MyHp > 0;
+
+        if (alive)
+        {
+            Vector2 move = input.getMoveAxis() * MoveSpeed * Time.deltaTime;
+            MyTransform.position += MyTransform.right * move.x + MyTransform.forward * move.y;
+
+            // The camera's own rotation is read back, so the aim assist's pull on it is kept.
+            Vector2 look = input.getLookAxis() * GlobalVals.game_lookSensitivity * LookSpeed * Time.deltaTime;
+            Vector3 angles = GlobalVals.CamTrans.eulerAngles;
+            float yaw = angles.y + look.x;
+            MyTransform.rotation = Quaternion.Euler(0f, yaw, 0f);
+            GlobalVals.CamTrans.rotation = Quaternion.Euler(TOOLS.ClampAngle(angles.x - look.y, -80f, 80f), yaw, 0f);
+            GlobalVals.CamTrans.position = BulletOrigin.position;
+        }
+
+        weapon.TriggerPressed = alive && input.getInputTrigger();
+        // Aim toggles the scope on each press.
+        bool aim = input.getInputAim();
+        if (alive && aim && !m_lastAim)
+        {
+            weapon.ToggleAim();
+        }
+        m_lastAim = aim;
+        if (alive && input.getInputReload())
+        {
+            weapon.RequestReload();
+        }
+
+        if (m_aimController)
+        {
+            m_aimController.enabled = alive && SETTINGS.instance && SETTINGS.instance.m_AllowAutoAim;
+        }
+
+        UpdateCrosshair();
+    }
+
+    /// <summary>
+    /// The crosshair point is the nearest solid hit along the camera's forward, other than this
+    /// character; a character hit there becomes the crosshair target.
+    /// </summary>
+    void UpdateCrosshair()
+    {
+        Ray ray = new Ray(GlobalVals.CamTrans.position, GlobalVals.CamTrans.forward);
+        float nearest = CrosshairRange;
+        Character target = null;
+        CrosshairPosition = ray.origin + ray.direction * CrosshairRange;
+
+        foreach (RaycastHit hit in Physics.RaycastAll(ray.origin, ray.direction, CrosshairRange, CrosshairMask))
+        {
+            if (hit.collider.isTrigger || hit.distance >= nearest)
+                continue;
+            Character c = hit.collider.GetComponentInParent<Character>();
+            if (c == this)
+                continue;
+
+            nearest = hit.distance;
+            CrosshairPosition = hit.point;
+            target = c;
+        }
+
+        if (HudManager.instance)
+        {
+            HudManager.instance.setCrosshairTarget(target);
+        }
+    }
+
+    void OnTriggerEnter(Collider col)
+    {
+        pickupScript pickup = col.GetComponent<pickupScript>();
+        if (!pickup || !pickup.Active || !photonView.isMine || MyHp <= 0)
+            return;
+
+        switch (pickup.Class)
+        {
+            case pickupType.Health:
+                MyHp = Mathf.Min(MyHp + pickup.Amount, MaxHP);
+                GameManager.instance.OnGotHealth();
+                break;
+            case pickupType.Coin:
+                GAME.instance.AddCoins((int)pickup.Amount);
+                GameManager.instance.Coins_pickedUp += (int)pickup.Amount;
+                break;
+            case pickupType.Weapon:
+                photonView.RPC("rpcAddWeapon", PhotonTargets.All, INVENTORY.instance.GetWeaponBasedOnPriority());
+                GameManager.instance.OnGotWeapon();
+                break;
+        }
+
+        pickup.Take(this);
+    }
+}

@@ -1,0 +1,5 @@
+public enum eVictoryCondition
+{
+    Kills,
+    Waves
+}

@@ -1,0 +1,7 @@
+public enum pickupType
+{
+    Health,
+    Coin,
+    Weapon,
+    AttackPoint
+}

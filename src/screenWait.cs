@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// "Searching" wait screen shown on the menu.
+public class screenWait : MonoBehaviour
+{
+}

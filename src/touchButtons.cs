@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// On-screen touch buttons of the match HUD.
+public class touchButtons : MonoBehaviour
+{
+}
