@@ -19,6 +19,7 @@ public class Character : Damageable
     public int CurrentWeaponIndex;
     public int MyCrosshairTargetID = -1;
     public Vector3 CrosshairPosition;
+    public bool IsSynced { get; private set; }
 
     private Vector3 m_netPosition;
     private Quaternion m_netRotation;
@@ -197,6 +198,13 @@ public class Character : Damageable
         {
             m_netPosition = (Vector3)stream.ReceiveNext();
             m_netRotation = (Quaternion)stream.ReceiveNext();
+            // The first update places a character that arrived at its instantiation point.
+            if (!IsSynced)
+            {
+                MyTransform.position = m_netPosition;
+                MyTransform.rotation = m_netRotation;
+                IsSynced = true;
+            }
             MyHp = (float)stream.ReceiveNext();
             mKills = (int)stream.ReceiveNext();
             int weapon = (int)stream.ReceiveNext();

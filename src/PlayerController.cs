@@ -1,4 +1,6 @@
 using UnityEngine;
+using System.Collections;
+using System.Linq;
 
 /// <summary>
 /// A player's character. On its owner's client it is the local player: it reads ControlManager,
@@ -30,6 +32,22 @@ public class PlayerController : Character
         GAME.instance.SpectatedCharacter = this;
         GlobalVals.CamTrans = Camera.main ? Camera.main.transform : BulletOrigin;
         m_aimController = GetComponentInChildren<AimController>(true);
+    }
+
+    /// <summary>
+    /// Other players' characters arrive at the instantiation point; the spawn waits up to a second
+    /// for their first update so that it can pick a spot they do not hold.
+    /// </summary>
+    IEnumerator Start()
+    {
+        if (!photonView.isMine)
+            yield break;
+
+        float timeout = Time.realtimeSinceStartup + 1f;
+        while (Time.realtimeSinceStartup < timeout && GameManager.instance.AllPlayers.Count(p => p.IsSynced) < PhotonNetwork.otherPlayers.Length)
+        {
+            yield return null;
+        }
         PlaceAtSpawn();
     }
 

@@ -2,10 +2,9 @@
 using System;
 
 public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered, AllViaServer, AllBufferedViaServer }
-public enum DisconnectCause { ExceptionOnConnect, DisconnectByServer, DisconnectByClientTimeout, Exception }
-public enum ConnectionState { Disconnected, Connecting, Connected, Disconnecting, InitializingApplication }
+public enum DisconnectCause { ExceptionOnConnect, DisconnectByServer }
+public enum ConnectionState { Disconnected, Connecting, Connected }
 public enum ClientState { Connecting, ConnectedToMaster, JoinedLobby, Joined, Disconnected }
-public enum ViewSynchronization { Off, ReliableDeltaCompressed, Unreliable, UnreliableOnChange }
 
 [AttributeUsage(AttributeTargets.Method)]
 public class PunRPC : Attribute { }
@@ -16,8 +15,4 @@ public class ServerSettings
     public int ServerPort = 5055;
 }
 
-public class TypedLobby
-{
-    public string Name = "";
-    public static readonly TypedLobby Default = new TypedLobby();
-}
+public class TypedLobby { }

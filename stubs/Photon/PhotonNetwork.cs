@@ -20,7 +20,6 @@ public static class PhotonNetwork
     public static int SimulatedPing = 30; // what GetPing answers; the host sets it
     public static bool autoJoinLobby = true, automaticallySyncScene, isMessageQueueRunning = true;
     public static float BackgroundTimeout = 60f;
-    public static int sendRateOnSerialize = 10;
     public static readonly PhotonPlayer player = new PhotonPlayer { ID = -1, IsLocal = true };
 
     internal static readonly Dictionary<int, PhotonView> s_views = new Dictionary<int, PhotonView>();
@@ -372,10 +371,10 @@ public static class PhotonNetwork
         // About ten times a second each owned view that observes components sends their values.
         double now = s_clock.Elapsed.TotalSeconds;
         if (!Online || s_players.Count < 2 || now < s_nextSerialize) return;
-        s_nextSerialize = now + 1.0 / sendRateOnSerialize;
+        s_nextSerialize = now + 0.1;
         foreach (var v in s_views.Values.ToArray())
         {
-            if (v == null || !v.isMine || v.synchronization == ViewSynchronization.Off || v.ObservedComponents.Count == 0) continue;
+            if (v == null || !v.isMine || v.ObservedComponents.Count == 0) continue;
             var stream = new PhotonStream(true, null);
             Serialize(v, stream, new PhotonMessageInfo(player, time, v));
             if (stream.Count > 0) Send("ser", v.viewID, stream.m_data.ToArray());

@@ -7,7 +7,6 @@ public class PhotonView : Photon.MonoBehaviour
     // Public fields so that Instantiate copies them into the new object before its Awake.
     public int viewID;
     public int ownerId;
-    public ViewSynchronization synchronization = ViewSynchronization.UnreliableOnChange;
     public List<Component> ObservedComponents = new List<Component>();
     object[] m_data;
 

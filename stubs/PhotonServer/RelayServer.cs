@@ -79,7 +79,7 @@ namespace PhotonServer
                 while ((m = Wire.Receive(p.S)) != null)
                     lock (s_lock) Handle(p, m);
             }
-            catch (Exception e) { System.Console.WriteLine("DEBUGSRV " + e); }
+            catch (Exception) { }
             lock (s_lock)
             {
                 s_peers.Remove(p);
