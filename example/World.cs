@@ -308,7 +308,7 @@ public static class World
 
     static GameMode Mode(GameType type, eVictoryCondition win, int goal, byte cap, bool respawn, GameObject overlay) => new GameMode
     {
-        Name = type.ToString(), Type = type, VictoryCondition = win, GoalScore = goal, PlayerCap = cap, AutoRespawn = respawn, RespawnTime = 3,
+        Name = type.ToString(), Type = type, TeamPlay = type == GameType.Survival, VictoryCondition = win, GoalScore = goal, PlayerCap = cap, AutoRespawn = respawn, RespawnTime = 3,
         ModeSpecificOverlay = overlay, ObjectiveBanner = s_banner, VictoryBanner = s_victory, FailedBanner = s_failed,
         SummaryOverlay = s_summary, SoundTrack = Clip("st_" + type.ToString().ToLower())
     };
@@ -534,7 +534,7 @@ public static class World
     // The projectile system kit's demo: a launcher that turns to the cursor and fires the selected weapon.
     static void BuildDemo()
     {
-        MainCamera(new Vector3(0, 3, -8));
+        MainCamera(new Vector3(0, 6, -8)).transform.LookAt(new Vector3(0, 0, 10));
         Go("DecalManager").Add<DecalManager>();
         Box(Go("Ground", null, new Vector3(0, -0.5f, 0), "Ground"), new Vector3(60, 1, 60));
         for (int i = 0; i < 3; i++) Object.Instantiate(s_demoTarget, new Vector3(-4 + 4 * i, 0, 12), Quaternion.identity);

@@ -68,10 +68,25 @@ public abstract class GameTest : IDisposable
     }
 
     // Runs frames until the condition holds or the time (game seconds; wall clock while a server is in use) is up.
-    protected static bool Until(Func<bool> done, float seconds = 5)
+    protected static bool Until(Func<bool> done, float seconds = 5, float step = 0.1f)
     {
-        for (float t = 0; t < seconds; t += 0.1f) { if (done()) return true; Commands.Frames(0.1f); }
+        var clock = Stopwatch.StartNew();
+        for (int f = 0; Host.RealTime ? clock.Elapsed.TotalSeconds < seconds : f < seconds * 60; f += Math.Max(1, (int)Math.Round(step * 60)))
+        {
+            if (done()) return true;
+            if (Host.RealTime && step < 0.05f) System.Threading.Thread.Sleep(16);
+            Commands.Frames(step);
+        }
         return done();
+    }
+
+    // A bot of the enemies' team standing still where the test puts it.
+    protected static BotController Bot(Vector3 pos)
+    {
+        BotsManager.instance.enabled = false;
+        var bot = PhotonNetwork.InstantiateSceneObject("Character Enemy", Vector3.zero, Quaternion.identity, 0, new object[] { 0, 0, 2 }).GetComponent<BotController>();
+        bot.transform.position = pos;
+        return bot;
     }
 
     protected static Weapon Gun => PlayerController.instance.GetCurrentWeapon();

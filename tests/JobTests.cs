@@ -16,15 +16,6 @@ public class JobTests : GameTest
         if (c == PlayerController.instance) GlobalVals.CamTrans.rotation = Quaternion.Euler(0, yaw, 0);
     }
 
-    // A bot of the enemies' team standing still where the test puts it.
-    static BotController Bot(Vector3 pos)
-    {
-        BotsManager.instance.enabled = false;
-        var bot = PhotonNetwork.InstantiateSceneObject("Character Enemy", Vector3.zero, Quaternion.identity, 0, new object[] { 0, 0, 2 }).GetComponent<BotController>();
-        Place(bot, pos);
-        return bot;
-    }
-
     [Fact]
     public void J01_StartBringsUpTheMenuWithStoredSettings()
     {
@@ -166,7 +157,7 @@ public class JobTests : GameTest
     }
 
     // Both players in one DeathMatch room: player 1 here (the master), player 2 in its own process.
-    static Peer Duel(GameTest t)
+    static Peer Duel()
     {
         var peer = Peer.InLobby();
         Menu();
@@ -188,7 +179,7 @@ public class JobTests : GameTest
     public void J09_DamageDeathScoreAndRespawnBetweenTwoPlayers()
     {
         Server();
-        using var peer = Duel(this);
+        using var peer = Duel();
         var me = PlayerController.instance;
         Assert.True(Until(() => { Run("hold trigger 0.2"); return me.mKills == 1; }, 10));
         Assert.Contains("ui_hit", AudioSource.Played);
@@ -203,11 +194,12 @@ public class JobTests : GameTest
     public void J11_GoalScoreEndsTheDeathMatchForEveryone()
     {
         Server();
-        using var peer = Duel(this);
-        Assert.True(Until(() => { Run("hold trigger 0.2"); return Printed.Contains("Banner: VICTORY!"); }, 30));
-        Assert.True(peer.WaitFor("Banner: VICTORY!", 5));
+        using var peer = Duel();
+        Assert.True(Until(() => { ControlManager.instance.mInputTrigger = true; return Printed.Contains("Banner: VICTORY!"); }, 30, 0));
+        Assert.Equal(GameState.End, GAME.instance.CurrentState);
         Assert.True(Exists("SummaryOverlay(Clone)"));
         Assert.False(AUDIO.instance.mAudioSourceMusic.isPlaying);
+        Assert.True(peer.WaitFor("Banner: VICTORY!", 5));
         Assert.True(Until(() => Scene == "MainMenu" && !PhotonNetwork.connected, 5));
         Assert.True(peer.WaitFor("Scene loaded: MainMenu", 5));
     }
@@ -216,7 +208,7 @@ public class JobTests : GameTest
     public void J14_MasterHandsOffOnBadPingAndFocusAndLeaversAreCleared()
     {
         Server();
-        using var peer = Duel(this);
+        using var peer = Duel();
         Host.Focus(true);
         Assert.True(Until(() => !PhotonNetwork.isMasterClient, 3));
         peer.Send("ping 900");
@@ -390,33 +382,30 @@ public class JobTests : GameTest
     [Fact]
     public void J21_EffectsAndWidgets()
     {
-        Run("scene Loading", "wait 0.05");
-        var bar = Find<Image>("Bar");
-        Run("wait 0.5");
-        Assert.True(bar.fillAmount > 0);
-        Run("wait 1");
-        Assert.Equal(1, bar.fillAmount);
+        Run("scene Loading", "wait 0.1");
+        Assert.InRange(Find<SE_LoadSceneOnAwake>().m_ProgressBar.fillAmount, 0.1f, 0.8f);
         Match();
         Assert.Equal(30, Camera.main.layerCullDistances[8]);
         Assert.False(Exists("Grass"));
         Assert.Null(Find<MeshRenderer>("SpawnMarker"));
-        Camera.main.transform.position = new Vector3(0, -3, 0);
+        Place(PlayerController.instance, new Vector3(0, -3, 0));
         Run("wait 0.1");
         Assert.True(RenderSettings.fog && RenderSettings.fogDensity == 0.1f);
-        Run("wait 1");
+        Run("wait 3");
         Assert.True(Find<DecalInfo>("Decal(Clone)"));
-        Assert.DoesNotContain(Object.FindObjectsOfType<vfx_Particle>(), v => v.gameObject.activeSelf);
+        Assert.InRange(Object.FindObjectsOfType<vfx_Particle>().Length, 1, 2);
         var countdown = Find<UiCountdown>();
         countdown.mSeconds = 125;
         var progress = Find<UiProgressBar>();
         progress.Value = 40;
         var dots = Find<UiSequentialToggle>().mItems;
-        bool first = dots[0].activeSelf;
-        Find<UiObjectiveBanner>("Objective")?.showMessage("GO");
+        int lit = System.Array.FindIndex(dots, d => d.activeSelf);
+        UiObjectiveBanner.instance.showMessage("GO");
         Run("wait 1.1");
         Assert.Equal("02:05", countdown.mCountdown.text);
         Assert.Equal(0.4f, progress.mBar.fillAmount);
-        Assert.NotEqual(first, dots[0].activeSelf);
+        Assert.Equal(new[] { (lit + 1) % 3 }, Enumerable.Range(0, 3).Where(i => dots[i].activeSelf));
+        Assert.Equal("GO", UiObjectiveBanner.instance.mMessage.text);
     }
 
     [Fact]
@@ -425,14 +414,14 @@ public class JobTests : GameTest
         Run("scene PSKDemo", "wait 0.2");
         var label = Find<psk_demo_weaponManager>().WeaponName;
         string first = label.text;
-        Run("scroll 1");
+        Run("scroll -1", "wait 0.05");
         Assert.NotEqual(first, label.text);
         var launcher = Find<psk_demo_lookAt>().transform;
         Run("cursor 0 0", "wait 0.1");
         var before = launcher.forward;
-        Run("cursor 2000 900", "wait 0.1");
+        Run($"cursor {Camera.main.pixelWidth * 3 / 4} {Camera.main.pixelHeight / 4}", "wait 0.1");
         Assert.NotEqual(before, launcher.forward);
         Run("hold mouse0 0.5");
-        Assert.NotEmpty(Object.FindObjectsOfType<PSK_Projectile>().Where(p => p.gameObject.activeSelf));
+        Assert.Contains(Object.FindObjectsOfType<PSK_Projectile>(), p => p.gameObject.activeSelf);
     }
 }

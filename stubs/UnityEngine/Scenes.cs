@@ -38,7 +38,8 @@ public static class SceneManager
     internal static void Process()
     {
         if (s_pending is not var (index, mode, op)) return;
-        if (op != null && !op.allowSceneActivation) { op.progress = 0.9f; return; }
+        // An async load takes ten frames to reach 0.9, and waits there while activation is held back.
+        if (op != null && (op.progress < 0.9f || !op.allowSceneActivation)) { op.progress = Math.Min(0.9f, op.progress + 0.09f); return; }
         s_pending = null;
         if (mode == LoadSceneMode.Single)
             foreach (var g in Host.s_objects.ToArray())
