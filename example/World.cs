@@ -158,7 +158,8 @@ public static class World
         {
             g.layer = AI;
             g.transform.localPosition = Vector3.up;
-            Box(g, new Vector3(2.5f, 2.5f, 2.5f), default, true);
+            // Wide enough to catch a player whose spawn jitter (up to 1 either way) put it off the line of sight.
+            Box(g, new Vector3(4.5f, 2.5f, 4.5f), default, true);
             g.Add<SC_AimAssistHelper>();
         });
 

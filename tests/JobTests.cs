@@ -175,13 +175,20 @@ public class JobTests : GameTest
 
     static PlayerController Other => GameManager.instance.AllPlayers.OfType<PlayerController>().First(p => p != PlayerController.instance);
 
+    // Aims at the other player, as a player would, and holds the trigger for a frame.
+    static void Fire()
+    {
+        GlobalVals.CamTrans.LookAt(Other.transform.position + Vector3.up);
+        ControlManager.instance.mInputTrigger = true;
+    }
+
     [Fact]
     public void J09_DamageDeathScoreAndRespawnBetweenTwoPlayers()
     {
         Server();
         using var peer = Duel();
         var me = PlayerController.instance;
-        Assert.True(Until(() => { Run("hold trigger 0.2"); return me.mKills == 1; }, 10));
+        Assert.True(Until(() => { Fire(); return me.mKills == 1; }, 10, 0));
         Assert.Contains("ui_hit", AudioSource.Played);
         Assert.Contains(Find<LocalKillLog>().GetComponentsInChildren<Text>(), t => t.text.StartsWith("You killed"));
         Assert.Contains(Find<RemoteKillLog>().GetComponentsInChildren<Text>(), t => t.text.Contains(" killed "));
@@ -195,7 +202,7 @@ public class JobTests : GameTest
     {
         Server();
         using var peer = Duel();
-        Assert.True(Until(() => { ControlManager.instance.mInputTrigger = true; return Printed.Contains("Banner: VICTORY!"); }, 30, 0));
+        Assert.True(Until(() => { Fire(); return Printed.Contains("Banner: VICTORY!"); }, 30, 0));
         Assert.Equal(GameState.End, GAME.instance.CurrentState);
         Assert.True(Exists("SummaryOverlay(Clone)"));
         Assert.False(AUDIO.instance.mAudioSourceMusic.isPlaying);
