@@ -18,6 +18,7 @@ public static class Program
         if (!RelayServer.Answers(settings.ServerAddress, settings.ServerPort))
         {
             RelayServer.Start(settings.ServerAddress, settings.ServerPort);
+            Commands.Hosting = true;
             Console.WriteLine("Server started on " + settings.ServerAddress + ":" + settings.ServerPort);
         }
         World.Register();
@@ -87,8 +88,9 @@ public static class Commands
 
     static ControlManager Controls() => ControlManager.instance ? ControlManager.instance : throw new InvalidOperationException("no controls in this scene");
 
-    // The server's clock runs in real time, so while one is in use the frames follow the wall clock.
-    public static bool ServerInUse => !PhotonNetwork.offlineMode && (PhotonNetwork.connected || PhotonNetwork.connecting);
+    // The server's clock runs in real time, so while one is in use (or hosted here for the others) the frames follow the wall clock.
+    public static bool Hosting;
+    public static bool ServerInUse => Hosting || !PhotonNetwork.offlineMode && (PhotonNetwork.connected || PhotonNetwork.connecting);
 
     // Runs frames for that many seconds (at least one), calling each before every frame.
     public static void Frames(float seconds, Action each = null)
