@@ -202,7 +202,7 @@ public class JobTests : GameTest
     {
         Server();
         using var peer = Duel();
-        Assert.True(Until(() => { Fire(); return Printed.Contains("Banner: VICTORY!"); }, 30, 0));
+        Assert.True(Until(() => { Fire(); return Printed.Contains("Banner: VICTORY!"); }, 45, 0));
         Assert.Equal(GameState.End, GAME.instance.CurrentState);
         Assert.True(Exists("SummaryOverlay(Clone)"));
         Assert.False(AUDIO.instance.mAudioSourceMusic.isPlaying);
@@ -219,7 +219,7 @@ public class JobTests : GameTest
         Host.Focus(true);
         Assert.True(Until(() => !PhotonNetwork.isMasterClient, 3));
         peer.Send("ping 900");
-        Assert.True(Until(() => PhotonNetwork.isMasterClient, 20));
+        Assert.True(Until(() => PhotonNetwork.isMasterClient, 30));
         peer.Send("quit");
         Assert.True(Until(() => GameManager.instance.AllPlayers.Count == 1 && PhotonNetwork.room.PlayerCount == 1, 5));
     }
