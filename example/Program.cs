@@ -73,6 +73,7 @@ public static class Commands
                 case "ping": PhotonNetwork.SimulatedPing = int.Parse(a[1]); break;
                 case "scene": SceneManager.LoadScene(a[1]); Frames(0); break;
                 case "state": Console.WriteLine(State()); break;
+                case "screen": Console.WriteLine(Screen()); break;
                 case "quit": return false;
                 default: Console.WriteLine("Unknown command: " + a[0]); break;
             }
@@ -89,8 +90,11 @@ public static class Commands
     static ControlManager Controls() => ControlManager.instance ? ControlManager.instance : throw new InvalidOperationException("no controls in this scene");
 
     // The server's clock runs in real time, so while one is in use (or hosted here for the others) the frames follow the wall clock.
+    // Once a connection ends they go on until the game has finished what that started: back at the menu.
     public static bool Hosting;
-    public static bool ServerInUse => Hosting || !PhotonNetwork.offlineMode && (PhotonNetwork.connected || PhotonNetwork.connecting);
+    static bool s_online;
+    public static bool ServerInUse => s_online = Hosting || !PhotonNetwork.offlineMode && (PhotonNetwork.connected || PhotonNetwork.connecting)
+        || s_online && GAME.instance && SceneManager.GetActiveScene().name != World.Menu;
 
     // Runs frames for that many seconds (at least one), calling each before every frame.
     public static void Frames(float seconds, Action each = null)
@@ -151,7 +155,11 @@ public static class Commands
         return true;
     }
 
-    // One line: scene, state, connection, room and players (* master), mode, map, coins, local player.
+    // One line: the object name and text of every active, non-empty UI text.
+    static string Screen() => string.Join(" | ", UnityEngine.Object.FindObjectsOfType<Text>()
+        .Where(t => t.isActiveAndEnabled && !string.IsNullOrEmpty(t.text)).Select(t => t.name + ": " + t.text.Replace("\n", " ")));
+
+    // One line: scene, state, connection, room and players (* master), mode, map, coins, local player, breakable props.
     public static string State()
     {
         var game = GAME.instance;
@@ -162,8 +170,11 @@ public static class Commands
             PhotonNetwork.offlineMode ? "(offline)" : "", room == null ? "-" : room.Name, players,
             game && game.CurrentMode != null ? game.CurrentMode.Name : "-", game && game.CurrentMap != null ? game.CurrentMap.Name : "-", PlayerPrefs.GetInt("coins", 0));
         var me = PlayerController.instance;
-        if (!me) return s + " player=-";
-        var w = me.GetCurrentWeapon();
-        return s + string.Format(" hp={0} weapon={1} ammo={2}/{3} kills={4}", me.MyHp, w ? w.GetComponent<ShopItem>().Name : "-", w ? w.ammoClip : 0, w ? w.AmmoPocket : 0, me.mKills);
+        var w = me ? me.GetCurrentWeapon() : null;
+        var p = me ? me.transform.position : Vector3.zero;
+        s += !me ? " player=-" : string.Format(CultureInfo.InvariantCulture, " hp={0} weapon={1} ammo={2}/{3} kills={4} pos={5:F1},{6:F1},{7:F1}",
+            me.MyHp, w ? w.GetComponent<ShopItem>().Name : "-", w ? w.ammoClip : 0, w ? w.AmmoPocket : 0, me.mKills, p.x, p.y, p.z);
+        var props = UnityEngine.Object.FindObjectsOfType<PSK_DamageableObject>();
+        return s + " props=" + (props.Length == 0 ? "-" : string.Join(",", props.Select(d => d.name + ":" + d.HealthPoints.ToString(CultureInfo.InvariantCulture))));
     }
 }

@@ -172,7 +172,7 @@ public static class World
         s_demoBeam = Asset("DemoBeam", g =>
         {
             g.Add<LineRenderer>();
-            g.Add<PSK_Beam>(b => { b.Damage = 10; b.MaxLength = 40; b.MaxBounce = 2; b.potentialTargets = -1; b.DefaultEnergy = 1; b.TagSpecificInfo = new[] { Surface("Prop", true) }; });
+            g.Add<PSK_Beam>(b => { b.Damage = 10; b.RepeatHitPerSecond = 0.1f; b.MaxLength = 40; b.MaxBounce = 2; b.potentialTargets = -1; b.DefaultEnergy = 1; b.TagSpecificInfo = new[] { Surface("Prop", true) }; });
             g.Add<GameEntity>(e => { e.mDestroyMode = GameEntity.EntityDestroyMode.timedDestroy; e.mLifetime = 0.2f; });
         });
         s_demoTarget = Asset("Target", g =>
@@ -385,11 +385,25 @@ public static class World
         Btn(g, "Characters", mm, "Goto_CharSelect");
         Btn(g, "Challenges", mm, "Goto_Challenges");
         Btn(g, "FreeCoins", mm, "OnAdWatched");
+        Btn(g, "CustomMatch", mm, "Goto_CustomMatch");
+        Btn(g, "MapSelection", mm, "Goto_MapSelection");
+        Btn(g, "StoreLink", mm, "Goto_Playstore");
+        Btn(g, "OtherGameLink", mm, "Goto_CuteLink");
 
         var page = mm.menPage_Challenges = Page(t, "ChallengesPage");
         Btn(page.transform, "CloseChallenges", mm, "Goto_MainMenu", page);
         page = mm.menPage_CharSelect = Page(t, "CharactersPage");
         Btn(page.transform, "CloseCharacters", mm, "Goto_MainMenu", page);
+        Btn(page.transform, "CloseRoster", mm, "CloseRoster");
+        Btn(page.transform, "LastMenu", mm, "Goto_LastMenu", page);
+        // The custom match page fades in and out through its canvas group.
+        page = mm.menPage_CustomMatch = Page(t, "CustomMatchPage");
+        page.Add<CanvasGroup>();
+        mm.anm_alphaTo_customMenu = page.Add<AlphaTo>();
+        Btn(page.transform, "ToMapSelection", mm, "CustomToMapSelection");
+        Btn(page.transform, "CloseCustomMatch", mm, "CustomToMain");
+        page = mm.menPage_MapSelection = Page(t, "MapSelectionPage");
+        Btn(page.transform, "BackToCustom", mm, "MapSelectionToCustom");
         page = mm.menPage_Weapons = Page(t, "WeaponsPage");
         page.Add<weaponMenu>();
         Btn(page.transform, "CloseWeapons", mm, "CloseWeapons");
@@ -446,9 +460,11 @@ public static class World
             Box(Go("Wall" + i, level, side, "Wall"), i % 2 == 0 ? new Vector3(size, 4, 1) : new Vector3(1, 4, size));
         }
         Box(Go("Cover", level, new Vector3(6, 1, 0), "Wall"), new Vector3(4, 2, 1));
-        // Two spawn spots face each other across the middle, so two players start eye to eye.
+        // Two spawn spots face each other across the middle, so two players start eye to eye, and
+        // near enough for the aim assist's reach (25).
+        float spawn = Mathf.Min(size / 3, 12);
         for (int i = 0; i < 2; i++)
-            Go("Spawn" + i, level, new Vector3(0, 0, (i * 2 - 1) * size / 3), "Respawn").transform.LookAt(Vector3.zero);
+            Go("Spawn" + i, level, new Vector3(0, 0, (i * 2 - 1) * spawn), "Respawn").transform.LookAt(Vector3.zero);
 
         // Hazards: a pit that hurts every second, spikes that hurt once, a laser along the east wall.
         Go("Pit", level, new Vector3(-size / 3, 0, 0)).Add<DamageZone>(d => { d.Damage = 10; d.RepeatRate = 1; d.DeathName = "fell into the pit"; Box(d.gameObject, new Vector3(4, 2, 4), Vector3.up, true); });
@@ -463,7 +479,7 @@ public static class World
         foreach (var (name, type, amount, ahead) in new[] { ("WeaponCrate", pickupType.Weapon, 0f, 4), ("Coins", pickupType.Coin, 10f, 6), ("HealthPack", pickupType.Health, 50f, 8), ("DefencePoint", pickupType.AttackPoint, 0f, 99) })
             for (int side = -1; side <= 1; side += 2)
             {
-                var p = Go(name, level, new Vector3(0, 0, ahead > size / 3 ? 0 : side * (size / 3 - ahead)));
+                var p = Go(name, level, new Vector3(0, 0, ahead > spawn ? 0 : side * (spawn - ahead)));
                 View(p, id++);
                 p.Add<Rigidbody>();
                 if (type != pickupType.AttackPoint) p.Add<SphereCollider>(c => { c.isTrigger = true; c.radius = 1; c.center = Vector3.up; });

@@ -14,9 +14,12 @@ public class PlayerController : Character
     public float LookSpeed = 120f;
     public float CrosshairRange = 200f;
     public LayerMask CrosshairMask = -1;
+    public float JumpSpeed = 8f;
+    public float Gravity = 20f;
 
     private AimController m_aimController;
     private bool m_lastAim;
+    private float m_verticalSpeed;
 
     protected override void Awake()
     {
@@ -91,10 +94,16 @@ public class PlayerController : Character
         Weapon weapon = GetCurrentWeapon();
         bool alive = MyHp > 0;
 
+        Fall(alive && input.getInputJump());
         if (alive)
         {
             Vector2 move = input.getMoveAxis() * MoveSpeed * Time.deltaTime;
-            MyTransform.position += MyTransform.right * move.x + MyTransform.forward * move.y;
+            Vector3 step = MyTransform.right * move.x + MyTransform.forward * move.y;
+            // As a character controller does, the body is swept along the step: a step into a solid collider is not taken.
+            if (!Physics.SphereCast(MyTransform.position + Vector3.up, 0.5f, step, out _, step.magnitude, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+            {
+                MyTransform.position += step;
+            }
 
             // The camera's own rotation is read back, so the aim assist's pull on it is kept.
             Vector2 look = input.getLookAxis() * GlobalVals.game_lookSensitivity * LookSpeed * Time.deltaTime;
@@ -124,6 +133,25 @@ public class PlayerController : Character
         }
 
         UpdateCrosshair();
+    }
+
+    /// <summary>
+    /// Gravity pulls the player down until it stands on the solid collider below it; a jump starts
+    /// only from there.
+    /// </summary>
+    void Fall(bool jump)
+    {
+        const float skin = 0.1f;
+        RaycastHit ground;
+        m_verticalSpeed -= Gravity * Time.deltaTime;
+        float drop = -m_verticalSpeed * Time.deltaTime;
+        if (drop >= 0f && Physics.Raycast(MyTransform.position + Vector3.up * skin, Vector3.down, out ground, skin + drop, Physics.DefaultRaycastLayers, QueryTriggerInteraction.Ignore))
+        {
+            MyTransform.position = new Vector3(MyTransform.position.x, ground.point.y, MyTransform.position.z);
+            m_verticalSpeed = jump ? JumpSpeed : 0f;
+            return;
+        }
+        MyTransform.position += Vector3.up * m_verticalSpeed * Time.deltaTime;
     }
 
     /// <summary>

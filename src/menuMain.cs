@@ -211,6 +211,13 @@ public class menuMain : MonoBehaviour
 			anm_moveTo[i].gameObject.SetActive(true); // '' Set this active parent  
 			anm_moveTo[i].StartCoroutine("Move");
 		}
+
+		// A Roster press in a match outside a room asked for the roster: it opens once the menu is up.
+		if (GlobalVals.GotoRoster)
+		{
+			GlobalVals.GotoRoster = false;
+			Goto_CharSelect();
+		}
 	}
 	#region Specific Button Callers
 	public void Goto_Challenges()

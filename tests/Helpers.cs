@@ -113,16 +113,16 @@ public sealed class Peer : IDisposable
 
     public void Send(params string[] lines) { foreach (var l in lines) m_proc.StandardInput.WriteLine(l); m_proc.StandardInput.Flush(); }
 
-    public bool Printed(string text) { lock (m_lines) return m_lines.Any(l => l.Contains(text)); }
+    public int Count(string text) { lock (m_lines) return m_lines.Count(l => l.Contains(text)); }
 
     public string Last(string text) { lock (m_lines) return m_lines.LastOrDefault(l => l.Contains(text)); }
 
-    // Player 1 keeps playing while player 2 is awaited.
-    public bool WaitFor(string text, float seconds = 15)
+    // Player 1 keeps playing while player 2 is awaited (to print the text more than `seen` times).
+    public bool WaitFor(string text, float seconds = 15, int seen = 0)
     {
         var sw = Stopwatch.StartNew();
-        while (!Printed(text) && sw.Elapsed.TotalSeconds < seconds) Commands.Frames(0.1f);
-        return Printed(text);
+        while (Count(text) <= seen && sw.Elapsed.TotalSeconds < seconds) Commands.Frames(0.1f);
+        return Count(text) > seen;
     }
 
     // The peer's `state` line once it shows the text.

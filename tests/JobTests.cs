@@ -202,13 +202,14 @@ public class JobTests : GameTest
     {
         Server();
         using var peer = Duel();
+        int homes = peer.Count("Scene loaded: MainMenu");
         Assert.True(Until(() => { Fire(); return Printed.Contains("Banner: VICTORY!"); }, 45, 0));
         Assert.Equal(GameState.End, GAME.instance.CurrentState);
         Assert.True(Exists("SummaryOverlay(Clone)"));
         Assert.False(AUDIO.instance.mAudioSourceMusic.isPlaying);
         Assert.True(peer.WaitFor("Banner: VICTORY!", 5));
         Assert.True(Until(() => Scene == "MainMenu" && !PhotonNetwork.connected, 5));
-        Assert.True(peer.WaitFor("Scene loaded: MainMenu", 5));
+        Assert.True(peer.WaitFor("Scene loaded: MainMenu", 5, homes));
     }
 
     [Fact]
@@ -331,6 +332,13 @@ public class JobTests : GameTest
     public void J17_MenuPagesEscapeAndRewards()
     {
         Menu();
+        GAME.instance.SetGameMode(GameType.DeathMatch);
+        Run("scene Arena", "wait 0.5", "click Roster", "wait 2");
+        Assert.True(Exists("CharactersPage") && !GlobalVals.GotoRoster);
+        Run("click CloseRoster", "click CustomMatch", "click ToMapSelection");
+        Assert.True(Exists("MapSelectionPage") && !Exists("CustomMatchPage"));
+        Run("click BackToCustom", "click CloseCustomMatch", "wait 1");
+        Assert.False(Exists("CustomMatchPage") || Exists("CharactersPage"));
         Run("click Challenges");
         Assert.True(Exists("ChallengesPage") && !Exists("Logo"));
         Run("click CloseChallenges", "wait 0.2");
@@ -413,6 +421,19 @@ public class JobTests : GameTest
         Assert.Equal(0.4f, progress.mBar.fillAmount);
         Assert.Equal(new[] { (lit + 1) % 3 }, Enumerable.Range(0, 3).Where(i => dots[i].activeSelf));
         Assert.Equal("GO", UiObjectiveBanner.instance.mMessage.text);
+    }
+
+    [Fact]
+    public void J23_WallsStopAWalkAndAJumpLandsBackOnTheFloor()
+    {
+        var me = Match();
+        Place(me, new Vector3(25, 0, 0), 90);
+        Run("move 0 1", "wait 2", "move 0 0");
+        Assert.InRange(me.transform.position.x, 28.8f, 29f);
+        Run("hold jump 0.2", "wait 0.2");
+        Assert.True(me.transform.position.y > 1);
+        Run("wait 1");
+        Assert.Equal(0, me.transform.position.y, 3);
     }
 
     [Fact]
