@@ -461,8 +461,10 @@ public static class World
         }
         Box(Go("Cover", level, new Vector3(6, 1, 0), "Wall"), new Vector3(4, 2, 1));
         // Two spawn spots face each other across the middle, so two players start eye to eye, and
-        // near enough for the aim assist's reach (25).
-        float spawn = Mathf.Min(size / 3, 12);
+        // near enough for the aim assist's reach (25). In Survival the bots take the other spot, so there it
+        // lies beyond their rifle's reach (25): a bot walks into range, as the player's aim assist turns to it.
+        var mode = GAME.instance ? GAME.instance.CurrentMode : null;
+        float spawn = Mathf.Min(size / 3, mode != null && mode.Type == GameType.Survival ? 20 : 12);
         for (int i = 0; i < 2; i++)
             Go("Spawn" + i, level, new Vector3(0, 0, (i * 2 - 1) * spawn), "Respawn").transform.LookAt(Vector3.zero);
 

@@ -33,7 +33,7 @@ public class SETTINGS : MonoBehaviour {
     }
 
     public void SetLookSensitivity( float v ) {
-        PlayerPrefs.SetFloat( "LookSensitivity", v );
+        PlayerPrefs.SetFloat( "game_lookSensitivity", v );
         UpdateSensitivity();
     }
 
@@ -42,7 +42,7 @@ public class SETTINGS : MonoBehaviour {
     }
 
     public float GetLookSensitivity() {
-        return PlayerPrefs.GetFloat( "LookSensitivity", .5f );
+        return PlayerPrefs.GetFloat( "game_lookSensitivity", .5f );
     }
 
     void UpdateAll() {

@@ -20,7 +20,7 @@ public class JobTests : GameTest
     public void J01_StartBringsUpTheMenuWithStoredSettings()
     {
         PlayerPrefs.SetFloat("MasterVol", 0.3f);
-        PlayerPrefs.SetFloat("LookSensitivity", 0.8f);
+        PlayerPrefs.SetFloat("game_lookSensitivity", 0.8f);
         PlayerPrefs.SetInt("coins", 42);
         Run("scene Loading", "wait 1.5");
         Assert.Contains("Scene loaded: MainMenu", Printed);
@@ -252,7 +252,9 @@ public class JobTests : GameTest
         Assert.True(Until(() => Printed.Contains("Banner: Wave 1"), 7));
         float hp = PlayerController.instance.MyHp;
         Run("wait 0.5");
-        Assert.Single(BotsManager.instance.AllBOTS);
+        var bot = Assert.Single(BotsManager.instance.AllBOTS);
+        // The bot comes in from beyond its weapon's reach, so the player has room to fight.
+        Assert.True(Vector3.Distance(bot.MyTransform.position, PlayerController.instance.MyTransform.position) > bot.GetCurrentWeapon().MaxEffectiveRange);
         Assert.True(Until(() => PlayerController.instance.MyHp < hp, 5));
         bool Kill(string until) => Until(() =>
         {
@@ -363,6 +365,11 @@ public class JobTests : GameTest
         AudioListener.volume = 1;
         Run("scene MainMenu", "wait 0.2");
         Assert.Equal(0.2f, AudioListener.volume);
+        // The next match's look turns by the stored sensitivity: 90 degrees at 1, 45 at the default 0.5.
+        var me = Match();
+        float yaw = me.transform.eulerAngles.y;
+        Run("look 1 0", "wait 0.75", "look 0 0");
+        Assert.InRange((me.transform.eulerAngles.y - yaw + 360) % 360, 85, 95);
     }
 
     [Fact]
