@@ -148,7 +148,8 @@ public static class World
 
         Prefab("hudHitIndicator", g =>
         {
-            // An arrow turned towards the attacker (no shader), faded by its canvas group.
+            // An arrow turned towards the attacker (no shader), faded by its canvas group: a UI element.
+            g.Add<RectTransform>();
             var group = g.Add<CanvasGroup>();
             g.Add<UiHudHitIndicator>(h => { h.isWaypoint = false; h.canvasGroup = group; h.cameraOffset = Vector3.forward; });
             Img(g.transform, "Arrow");

@@ -20,14 +20,12 @@ public class AimController : MonoBehaviour
     void Update()
     {
         
-        // Drops at most one expired or destroyed target per frame; the break also avoids changing
-        // the list while looping over it.
-        foreach (aimAssist_target enemy in GlobalVals.aimAssist_potentialTargets)
+        // Drops every expired or destroyed target; looping over a copy lets the list change.
+        foreach (aimAssist_target enemy in GlobalVals.aimAssist_potentialTargets.ToArray())
         {
             if (enemy.timeStamp < Time.time || enemy.trans == null)
             {
                 GlobalVals.aimAssist_potentialTargets.Remove(enemy);
-                break;
             }
         }
 

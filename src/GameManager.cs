@@ -248,6 +248,7 @@ public class GameManager
                     AllPlayers[i].mKills >= GAME.instance.CurrentMode.GoalScore)
                 {
                     EndMatch();
+                    break;
                 }
 
             }
@@ -342,7 +343,7 @@ public class GameManager
 		{
 			SelectedSpawn = FoundSpawn[ Random.Range(0, FoundSpawn.Count) ];
             // We can't store next spawn if we pick from only the found ones
-            m_nextSpawnIndex = FoundSpawn.IndexOf(SelectedSpawn);     // Find where this was in the list
+            m_nextSpawnIndex = System.Array.IndexOf(SpawnSpots, SelectedSpawn.gameObject);     // Find where this was in the list
         }
         else
         {

@@ -21,7 +21,9 @@ public class NetworkManager
 	// Update is called once per frame
 	void Update () 
 	{
-	
+		// The master publishes the game type once the server time is known.
+		if (m_waitingForTimeSynch)
+			StartRoundNow();
 	}
 
 	/// <summary>

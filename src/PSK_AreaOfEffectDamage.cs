@@ -49,7 +49,7 @@ public class PSK_AreaOfEffectDamage : Photon.MonoBehaviour {
 
 			// Skips the owner's own hitboxes and, in team modes, teammates' hitboxes.
 			if(m_hitBox && 
-				(m_hitBox.MyOwner == owner || (GAME.instance.CurrentMode.TeamPlay && m_hitBox.MyOwner.MyTeam == owner.MyTeam)))
+				(m_hitBox.MyOwner == owner || (GAME.instance.CurrentMode.TeamPlay && owner && m_hitBox.MyOwner.MyTeam == owner.MyTeam)))
 			{
 				continue;
 			}
@@ -78,9 +78,8 @@ public class PSK_AreaOfEffectDamage : Photon.MonoBehaviour {
 			}
 			else
 			{
-				// With no blocking tags every target counts as distance 1, so with Radius 10 the
-				// curve is always read at 0.1, however far away the target is.
-				hitDistance = 1;
+				// With no blocking tags the curve is read at the distance to the target's centre.
+				hitDistance = Vector3.Distance(dmgInfo.Position, hitColliders[i].bounds.center);
 			}
 			
 

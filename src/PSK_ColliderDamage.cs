@@ -76,6 +76,7 @@ public class PSK_ColliderDamage : MonoBehaviour {
 		Damage = p.GetCurrentWeapon().Damage;
 		if(RepeatDamage && !DestroyAfter)
 		{
+			StopCoroutine("RepeatUpdate");
 			StartCoroutine("RepeatUpdate");
 		}
 	}
@@ -97,7 +98,8 @@ public class PSK_ColliderDamage : MonoBehaviour {
 	{
 		float time = 0;
 		bool on = true;
-		while(enabled)
+		// Toggles only while armed: lifetime and energy shutdowns stay in force.
+		while(enabled && Time.time <= m_lifeTime && _energy > 0)
 		{
 			if(time >= RepeatHitPerSecond*0.5f) //We can double it because we're turning on/off our collider instead of a single check
 			{
@@ -109,7 +111,7 @@ public class PSK_ColliderDamage : MonoBehaviour {
 			yield return null;
 		}
 	}
-	void OnCollissionEnter(Collision col)
+	void OnCollisionEnter(Collision col)
 	{
 		HitBox m_box = col.collider.GetComponent<HitBox>();
 		if(m_box)
@@ -155,7 +157,7 @@ public class PSK_ColliderDamage : MonoBehaviour {
 	}
 	void DealDamage (Collider hitCollider) {
 		// A collider already recorded since the last Setup is ignored. Only colliders matching a
-		// tag entry get recorded.
+		// tag entry get recorded, and none with RepeatDamage, so its hits repeat.
 		for(int i=0; i < _hit_colliders.Count; ++i)
 		{
 			if(_hit_colliders[i] == hitCollider)
@@ -167,7 +169,8 @@ public class PSK_ColliderDamage : MonoBehaviour {
 		{
 			if(hitCollider.CompareTag(TagSpecificInfo[i].Tag))
 			{
-				_hit_colliders.Add(hitCollider);
+				if(!RepeatDamage)
+					_hit_colliders.Add(hitCollider);
 				_energy -= TagSpecificInfo[i].EnergyLoss;
 				if(TagSpecificInfo[i].Damageable)
 				{
@@ -190,7 +193,8 @@ public class PSK_ColliderDamage : MonoBehaviour {
 			}
 		}
 
-		// Any positive RepeatHitPerSecond makes physics ignore this pair from now on.
+		// Any positive RepeatHitPerSecond makes physics ignore this pair until the collider is next
+		// turned off, as RepeatUpdate does.
 		if(RepeatHitPerSecond > 0)
 		{
 			Physics.IgnoreCollision(_collider , hitCollider);

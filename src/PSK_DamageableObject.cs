@@ -21,8 +21,8 @@ public class PSK_DamageableObject : MonoBehaviour {
 	void OnTakeDamage(PSK_DamageInfo info)
 	{
 		HealthPoints -= info.Damage;
-		// HP can go negative: 100 HP taking 130 ends at -30.
-		if(HealthPoints <=  0)
+		// HP can go negative: 100 HP taking 130 ends at -30. Death is handled once, as HP crosses 0.
+		if(HealthPoints <=  0 && HealthPoints + info.Damage > 0)
 		{
 			if(deathInstantiation)
 			{

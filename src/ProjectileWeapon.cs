@@ -38,9 +38,11 @@ public class ProjectileWeapon : Weapon
 
     void OnDisable()
     {
-        // Disabling mid-reload clears the flag so the weapon can reload again once re-enabled.
+        // Disabling mid-reload or mid-burst (which stops the burst) clears the flags so the weapon
+        // can reload and fire again once re-enabled.
         base.OnDisable();
         isReloading = false;
+        m_isFiring = false;
     }
 
     new void Update()

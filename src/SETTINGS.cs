@@ -23,6 +23,10 @@ public class SETTINGS : MonoBehaviour {
         UpdateAll();
     }
 
+    void OnDestroy() {
+        SceneManager.sceneLoaded -= OnSceneLoaded;
+    }
+
     private void OnSceneLoaded( Scene scene, LoadSceneMode mode ) {
         UpdateAll();
     }

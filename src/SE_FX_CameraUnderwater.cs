@@ -48,6 +48,12 @@ public class SE_FX_CameraUnderwater : MonoBehaviour {
         }
     }
 
+    // A camera switched off underwater gives the fog back; Update applies it again on return.
+    void OnDisable() {
+        if (m_isActive)
+            RemoveEffect();
+    }
+
     // Apply underwater effect.
     public void ApplyEffect() {
         // RenderSettings are global, so this changes fog for every camera, not just this one.

@@ -71,10 +71,11 @@ public class SurvivalManager
 	/// </summary>
 	IEnumerator WaveProgressionRoutine()
 	{
+		// Every client starts the wave's count afresh; the master's synced count then leads it.
+		m_enemiesSpawned = 0;
 		// Server organizes new wave
 		if (PhotonNetwork.isMasterClient)
 		{
-			m_enemiesSpawned = 0;
 			// TimeToNextWave uses the shared PhotonNetwork.time, so every client sees the same
 			// countdown.
 			TimeToNextWave = PhotonNetwork.time + TimeBetweenWaves;
@@ -179,7 +180,7 @@ public class SurvivalManager
 	void RevivePlayers()
 	{
 		// Resurrect players who died if anybody survived
-		if (GameManager.instance.GetSurvivors() > 0 && PlayerController.instance.MyHp < 0)
+		if (GameManager.instance.GetSurvivors() > 0 && PlayerController.instance.MyHp <= 0)
 		{
 			PlayerController.instance.Respawn();
 		}

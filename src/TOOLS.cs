@@ -126,8 +126,8 @@ public static class TOOLS {
 
             length = Vector3.Dot(planePoint - linePoint, planeNormal) / dotDenominator;
 
-            // lineVec is normalized, so the length is measured along a unit direction.
-            intersection = linePoint + lineVec.normalized * length;
+            // The length is in units of lineVec, as the dot product above measures it.
+            intersection = linePoint + lineVec * length;
 
             return true;
         }else{

@@ -6,8 +6,8 @@ public class ToggleIfWebGL : MonoBehaviour {
 
     void Start()
     {
-        // Always hides the object at start, whatever the platform.
-        gameObject.SetActive(false);
+        // StateIfWebGL on WebGL, the opposite anywhere else.
+        gameObject.SetActive(Application.platform == RuntimePlatform.WebGLPlayer ? StateIfWebGL : !StateIfWebGL);
     }
 
 }

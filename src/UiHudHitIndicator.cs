@@ -37,6 +37,7 @@ public class UiHudHitIndicator : MonoBehaviour
         // Init parents to the camera only once, since pooled instances are reused.
         if (!initialised) Init();
         target = null;
+        spectated = null;
         targetPos = pos;
         _lifetime = staticLifeTime;
     }
@@ -61,6 +62,7 @@ public class UiHudHitIndicator : MonoBehaviour
     private void Init()
     {
         mTrans = transform;
+        rect = GetComponent<RectTransform>();
         camera = Camera.main;
 
         // SetParent can change the local scale, so the original scale is saved and restored.

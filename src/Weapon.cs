@@ -134,7 +134,7 @@ public class Weapon : MonoBehaviour
         // aiming.
         if (isReloading == false && ammoClip < clipSize)
         {          
-            if (AmmoPocketLimit > 0 || InfinitePocket)
+            if (AmmoPocket > 0 || InfinitePocket)
             {           
                 isReloading = true;
                 myOwner.photonView.photonView.RPC("OnReloadWeapon", PhotonTargets.All);

@@ -79,7 +79,9 @@ public class pickupScript : BotItemOfInterest
 
         if (GetComponent<AudioSource>() != null)
         {
-            GetComponent<AudioSource>().PlayOneShot(GetComponent<AudioSource>().clip);
+            // A dynamic pickup is destroyed at the frame's end, so its sound plays on at its point.
+            if (PlacedOnMap) GetComponent<AudioSource>().PlayOneShot(GetComponent<AudioSource>().clip);
+            else AudioSource.PlayClipAtPoint(GetComponent<AudioSource>().clip, transform.position);
         }
     }
 

@@ -266,6 +266,32 @@ public class JobTests : GameTest
         Assert.True(Kill("Scene loaded: MainMenu"));
     }
 
+    // Player 2 here, in the Survival room of player 1 (the master): a death at exactly 0 HP is revived with the next wave.
+    [Fact]
+    public void J12_ASecondPlayerWhoDiesIsRevivedWithTheNextWave()
+    {
+        Server();
+        using var peer = Peer.InLobby();
+        Menu();
+        Assert.True(peer.WaitFor("OnJoinedLobby"));
+        peer.Send("click Survival", "click Arena");
+        Assert.True(peer.WaitFor("Scene loaded: Arena"));
+        Run("click Play");
+        Assert.True(Until(() => Find<MenuChooseMode>(), 10));
+        Run("click Survival", "click Arena");
+        Assert.True(Until(() => Scene == "Arena" && PlayerController.instance, 10));
+        var me = PlayerController.instance;
+        Assert.True(Until(() => BotsManager.instance.AllBOTS.Any(b => b.MyHp > 0), 10));
+        me.takeDirectDamage((int)me.MyHp, "fell");
+        Assert.Equal(0, me.MyHp);
+        Assert.True(Until(() =>
+        {
+            foreach (var b in BotsManager.instance.AllBOTS.Where(b => b.MyHp > 0)) b.photonView.RPC("takeDirectDamage", PhotonTargets.MasterClient, 999, "fell");
+            return Printed.Contains("Banner: Wave 2");
+        }, 30));
+        Assert.True(Until(() => me.MyHp > 0, 3));
+    }
+
     [Fact]
     public void J13_PauseMouseQuitAndInactivity()
     {
@@ -328,6 +354,11 @@ public class JobTests : GameTest
         float yaw = GlobalVals.CamTrans.eulerAngles.y;
         for (int i = 0; i < 10; i++) Run("mouse 1 0");
         Assert.InRange(GlobalVals.CamTrans.eulerAngles.y, yaw + 1, yaw + 20);
+        var gone = new[] { new GameObject("A"), new GameObject("B") };
+        foreach (var g in gone) GlobalVals.aimAssist_potentialTargets.Add(new aimAssist_target(g.transform, Time.time + 5));
+        foreach (var g in gone) Object.DestroyImmediate(g);
+        Run("wait 0");
+        Assert.DoesNotContain(GlobalVals.aimAssist_potentialTargets, t => t.trans == null);
     }
 
     [Fact]
@@ -428,6 +459,11 @@ public class JobTests : GameTest
         Assert.Equal(0.4f, progress.mBar.fillAmount);
         Assert.Equal(new[] { (lit + 1) % 3 }, Enumerable.Range(0, 3).Where(i => dots[i].activeSelf));
         Assert.Equal("GO", UiObjectiveBanner.instance.mMessage.text);
+        Assert.False(Exists("WebGLNotice"));
+        var shown = new GameObject("ShownOffWebGL").AddComponent<ToggleIfWebGL>();
+        shown.StateIfWebGL = false;
+        Run("wait 0.05");
+        Assert.True(shown.gameObject.activeSelf);
     }
 
     [Fact]

@@ -127,6 +127,9 @@ public class RuleTests : GameTest
         Assert.Equal((25, 15), (w.ammoClip, w.AmmoPocket));
         w.AddAmmo(1000);
         Assert.Equal(w.AmmoPocketLimit, w.AmmoPocket);
+        (w.ammoClip, w.AmmoPocket, w.InfinitePocket) = (10, 0, false);
+        w.RequestReload();
+        Assert.False(w.IsReloading());
     }
 
     [Fact]
@@ -140,6 +143,11 @@ public class RuleTests : GameTest
         Assert.Equal(24, w.ammoClip);
         Run("hold trigger 0.1", "wait 0.5");
         Assert.Equal(21, w.ammoClip);
+        Run("hold trigger 0.05");
+        w.Deselect();
+        w.Select();
+        Run("wait 0.5", "hold trigger 0.1", "wait 0.5");
+        Assert.Equal(17, w.ammoClip);
         w.ammoClip = 2;
         Run("hold trigger 0.1", "wait 0.5");
         Assert.Equal(0, w.ammoClip);
@@ -182,10 +190,15 @@ public class RuleTests : GameTest
         Assert.Equal(30, bot.MyHp, 3);
         rocket.m_BlockingTags = new string[0];
         rocket.DealDamage(new Vector3(0, 1, -4.5f), me, new PSK_DamageInfo { Damage = 10 });
-        Assert.Equal(22, bot.MyHp, 3);
+        Assert.Equal(29, bot.MyHp, 3);
+        rocket.DealDamage(new Vector3(0, 1, -2.5f), me, new PSK_DamageInfo { Damage = 10 });
+        Assert.Equal(24, bot.MyHp, 3);
         me.transform.position = new Vector3(0, 0, -4);
         rocket.DealDamage(new Vector3(0, 1, -4.5f), me, new PSK_DamageInfo { Damage = 10 });
         Assert.Equal(100, me.MyHp);
+        GAME.instance.CurrentMode.TeamPlay = true;
+        rocket.DealDamage(new Vector3(0, 1, -2.5f), null, new PSK_DamageInfo { Damage = 10 });
+        Assert.Equal(23, bot.MyHp, 3);
     }
 
     [Fact]
@@ -223,6 +236,45 @@ public class RuleTests : GameTest
         swing.SendMessage("OnTriggerEnter", body);
         Assert.True(bot.MyHp < 0);
         Assert.False(swing.GetComponent<Collider>().enabled);
+        var other = Bot(new Vector3(-10, 0, 10));
+        swing.Setup(me);
+        swing.SendMessage("OnCollisionEnter", new Collision { collider = other.GetComponent<BoxCollider>(), contacts = new[] { new ContactPoint { normal = Vector3.up } } });
+        Assert.Equal(20, other.MyHp);
+    }
+
+    [Fact]
+    public void RepeatColliderDamageHitsAgainUntilItsLifetimeEnds()
+    {
+        PlayerPrefs.SetInt("CurrWeap", 1);
+        var me = Match();
+        var swing = me.GetComponentInChildren<PSK_ColliderDamage>(true);
+        (swing.RepeatDamage, swing.RepeatHitPerSecond, swing.Lifetime) = (true, 0.2f, 1);
+        foreach (var s in swing.TagSpecificInfo) s.EnergyLoss = 0;
+        var bot = Bot(swing.transform.position);
+        swing.Setup(me);
+        Run("wait 0.5");
+        Assert.True(bot.MyHp < 0);
+        var collider = swing.GetComponent<Collider>();
+        Run("wait 0.6");
+        Assert.False(Until(() => collider.enabled, 0.5f, 0.01f));
+    }
+
+    [Fact]
+    public void HitIndicatorsFollowTheirPointAfterTheSpectatedCharacterChanges()
+    {
+        Match();
+        var bot = Bot(new Vector3(0, 0, 5));
+        HudManager.instance.AddOnscreenHitIndicator(bot.transform);
+        var marker = Find<UiHudHitIndicator>();
+        Run("wait 1.2");
+        Assert.False(marker.gameObject.activeSelf);
+        GAME.instance.SpectatedCharacter = bot;
+        var again = PoolManager.Spawn("hudHitIndicator").GetComponent<UiHudHitIndicator>();
+        again.isWaypoint = true;
+        again.Setup(Camera.main.transform.position + Camera.main.transform.forward * 5);
+        Run("wait 0.1");
+        Assert.True(again.gameObject.activeSelf);
+        Assert.Contains("onscreen", Printed);
     }
 
     [Fact]
@@ -271,6 +323,8 @@ public class RuleTests : GameTest
         Assert.True(TOOLS.LinePlaneIntersection(out var hit, Vector3.zero, Vector3.forward, Vector3.forward, new Vector3(0, 0, 2)));
         Assert.Equal(new Vector3(0, 0, 2), hit);
         Assert.False(TOOLS.LinePlaneIntersection(out hit, Vector3.zero, Vector3.right, Vector3.forward, new Vector3(0, 0, 2)));
+        Assert.True(TOOLS.LinePlaneIntersection(out hit, Vector3.zero, new Vector3(0, 0, 4), Vector3.forward, new Vector3(0, 0, 2)));
+        Assert.Equal(new Vector3(0, 0, 2), hit);
         var root = new GameObject("root");
         var a = new GameObject("a"); a.transform.SetParent(root.transform);
         var deep = new GameObject("x"); deep.transform.SetParent(a.transform); deep.SetActive(false);
