@@ -63,7 +63,7 @@ public class BotController : Character
         float nearest = float.MaxValue;
         foreach (Character c in GameManager.instance.AllPlayers.Concat<Character>(BotsManager.instance.AllBOTS))
         {
-            float dist = TOOLS.DistanceSqrMagnitude(MyTransform.position, c.MyTransform.position);
+            float dist = TOOLS.Distance(MyTransform.position, c.MyTransform.position);
             if (c.MyHp > 0 && c.MyTeam != MyTeam && dist < nearest)
             {
                 nearest = dist;
@@ -81,7 +81,7 @@ public class BotController : Character
         }
         else
         {
-            BotItemOfInterest point = BotItemOfInterest.DefencePoints.Where(p => p).OrderBy(p => TOOLS.DistanceSqrMagnitude(MyTransform.position, p.transform.position)).FirstOrDefault();
+            BotItemOfInterest point = BotItemOfInterest.DefencePoints.Where(p => p).OrderBy(p => TOOLS.Distance(MyTransform.position, p.transform.position)).FirstOrDefault();
             if (!point)
                 return;
             goal = point.transform.position;

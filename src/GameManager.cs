@@ -307,7 +307,7 @@ public class GameManager
 	}
 
 	/// <summary>
-	/// Picks a random spot with no living player other than t within sqrt(10), about 3.16 units. If
+	/// Picks a random spot with no living player other than t within 10 units. If
 	/// none is free, it uses m_nextSpawnIndex. It then adds up to 1 unit of horizontal jitter.
 	/// </summary>
 	public void GetSpawn(Transform t)
@@ -327,7 +327,7 @@ public class GameManager
 				// Skips the player being spawned and dead bodies, so neither blocks a spot.
 				if (AllPlayers[o].MyTransform == t || AllPlayers[o].MyHp <= 0) continue;
 
-				if (TOOLS.DistanceSqrMagnitude(SpawnSpots[i].transform.position,AllPlayers[o].MyTransform.position) < 10 )
+				if (TOOLS.Distance(SpawnSpots[i].transform.position,AllPlayers[o].MyTransform.position) < 10 )
 					{
 					spotClear=false;
 				}

@@ -42,9 +42,9 @@ public class PSK_AreaOfEffectDamage : Photon.MonoBehaviour {
 		{
 			hitDistance = 0;
 			Debug.Log(hitColliders[i]);
-			// Squared distance plus 0.5 is used as the ray length; a center 3 units away gives a
-			// 9.5 unit ray.
-			m_distanceToHit = TOOLS.DistanceSqrMagnitude(dmgInfo.Position,hitColliders[i].bounds.center) + 0.5f;
+			// Distance plus 0.5 is used as the ray length; a center 3 units away gives a
+			// 3.5 unit ray.
+			m_distanceToHit = TOOLS.Distance(dmgInfo.Position,hitColliders[i].bounds.center) + 0.5f;
 			HitBox m_hitBox = hitColliders[i].GetComponent<HitBox>();
 
 			// Skips the owner's own hitboxes and, in team modes, teammates' hitboxes.

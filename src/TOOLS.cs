@@ -69,7 +69,7 @@ public static class TOOLS {
     // MATH RELATED
     // ----------------------------
 
-    public static float DistanceSqrMagnitude( Vector3 a, Vector3 b ) {
+    public static float Distance( Vector3 a, Vector3 b ) {
         Vector3 vector;
         vector.x = a.x - b.x;
         vector.y = a.y - b.y;

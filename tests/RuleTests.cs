@@ -315,7 +315,7 @@ public class RuleTests : GameTest
     [Fact]
     public void ToolsMath()
     {
-        Assert.Equal(5f, TOOLS.DistanceSqrMagnitude(Vector3.zero, new Vector3(3, 4, 0)));
+        Assert.Equal(5f, TOOLS.Distance(Vector3.zero, new Vector3(3, 4, 0)));
         Assert.Equal(350f, TOOLS.ClampAngle(350, -20, 20), 3);
         Assert.Equal(340f, TOOLS.ClampAngle(300, 340, 20), 3);
         Assert.Equal(20f, TOOLS.ClampAngle(90, -20, 20), 3);
