@@ -68,8 +68,6 @@ public class AimController : MonoBehaviour
         if (!trans_target || trans_target == GlobalVals.CamTrans)
             return;
 
-        Quaternion desired_camRotation = GlobalVals.CamTrans.rotation;
-
         // angle is a field that is never assigned here, so it stays 0 and this check always passes
         // with the default threshold of 15.
         if (angle < _angleAssist)

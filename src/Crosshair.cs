@@ -71,9 +71,9 @@ public class Crosshair : MonoBehaviour
             }
         }
 
-        CrosshairImage.enabled = m_showCrosshair ? true : false;
+        CrosshairImage.enabled = m_showCrosshair;
 
-        mReloadingDisplay.SetActive(m_showReloading ? true : false);
+        mReloadingDisplay.SetActive(m_showReloading);
     }
 
     public void SetColor(Color color)

@@ -91,8 +91,6 @@ public class PSK_AreaOfEffectDamage : Photon.MonoBehaviour {
 				if(owner && owner.photonView.isMine)
 				{
 					dmgInfo.ownerID = owner.photonView.viewID;
-					dmgInfo.DamageType = dmgInfo.DamageType;
-					dmgInfo.Position = dmgInfo.Position;
 					hitColliders[i].SendMessage("OnTakeDamage" , dmgInfo , SendMessageOptions.DontRequireReceiver);
 				}
 			}

@@ -151,7 +151,7 @@ public class PSK_Beam : MonoBehaviour {
 		}
 		if(found == 0 && defaultImpactInstantiation != null)
 		{
-			GameObject isnt = Instantiate(defaultImpactInstantiation, mLastHit.point, Quaternion.LookRotation(mLastHit.normal)) as GameObject;
+			Instantiate(defaultImpactInstantiation, mLastHit.point, Quaternion.LookRotation(mLastHit.normal));
 		}	
 
 		_dmg_info.Damage = Damage;

@@ -18,7 +18,7 @@ public static class TOOLS {
 	/// silently.
 	/// </summary>
 	public static void CallMethodOnAll( string method ) {
-		GameObject[] all = (GameObject.FindObjectsOfType<GameObject>() as GameObject[]);
+		GameObject[] all = GameObject.FindObjectsOfType<GameObject>();
 
 		for ( var i = 0; i < all.Length; i++ ) {
 			all[ i ].SendMessage( method, SendMessageOptions.DontRequireReceiver );
@@ -26,7 +26,7 @@ public static class TOOLS {
 	}
 
 	public static void CallMethodOnAll( string method, int value ) {
-		GameObject[] all = (GameObject.FindObjectsOfType<GameObject>() as GameObject[]);
+		GameObject[] all = GameObject.FindObjectsOfType<GameObject>();
 
 		for ( var i = 0; i < all.Length; i++ ) {
 			all[ i ].SendMessage( method, value, SendMessageOptions.DontRequireReceiver );

@@ -175,7 +175,7 @@ public static class PhotonNetwork
         try
         {
             for (int i = 0; i < views.Length && i < ids.Length; i++) { views[i].viewID = ids[i]; views[i].ownerId = owner; s_data[ids[i]] = data; }
-            go = (GameObject)Object.Instantiate(prefab, pos, rot);
+            go = Object.Instantiate(prefab, pos, rot);
         }
         finally
         {
