@@ -263,10 +263,10 @@ public class GameManager
 		object[] pData = new object[3];
 			pData[0] = PlayerPrefs.GetInt("CurrChar", 0);
 			pData[1] = PlayerPrefs.GetInt("CurrWeap", 0);
-			pData[2] = 0;
+			pData[2] = (int)Team.Players;
 
 		// Spawned far off-map; the real position is set later through GetSpawn. pData carries
-		// character, weapon and a 0 flag to the prefab.
+		// character, weapon and the players' team to the prefab.
 		PhotonNetwork.Instantiate("Character Player", Vector3.one * 9999f, Quaternion.identity, 0, pData);
 
         // Remove the loaded menu screen

@@ -172,7 +172,7 @@ public class SurvivalManager
 		object[] pData = new object[3];
 			pData[0] = type;
 			pData[1] = 0;
-			pData[2] = 2;
+			pData[2] = (int)Team.Enemies;
 			
 		PhotonNetwork.InstantiateSceneObject("Character Enemy", Vector3.one * 9999f, Quaternion.identity, 0, pData);
 	}

@@ -84,7 +84,7 @@ public abstract class GameTest : IDisposable
     protected static BotController Bot(Vector3 pos)
     {
         BotsManager.instance.enabled = false;
-        var bot = PhotonNetwork.InstantiateSceneObject("Character Enemy", Vector3.zero, Quaternion.identity, 0, new object[] { 0, 0, 2 }).GetComponent<BotController>();
+        var bot = PhotonNetwork.InstantiateSceneObject("Character Enemy", Vector3.zero, Quaternion.identity, 0, new object[] { 0, 0, (int)Team.Enemies }).GetComponent<BotController>();
         bot.transform.position = pos;
         return bot;
     }

@@ -20,9 +20,9 @@ public class Component : Object
     public T GetComponentInParent<T>(bool includeInactive = false) => m_go.GetComponentInParent<T>(includeInactive);
     public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_go.GetComponentsInParent<T>(includeInactive);
     public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, null, options);
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = 0) => m_go.SendMessage(methodName, value, options);
+    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessage(methodName, value, options);
     public void SendMessageUpwards(string methodName, SendMessageOptions options) => m_go.SendMessageUpwards(methodName, null, options);
-    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = 0) => m_go.SendMessageUpwards(methodName, value, options);
+    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_go.SendMessageUpwards(methodName, value, options);
 }
 
 public class Behaviour : Component

@@ -69,9 +69,9 @@ public sealed class GameObject : Object
     public T[] GetComponentsInParent<T>(bool includeInactive = false) => Ancestors().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.m_comps.OfType<T>()).ToArray();
 
     public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-    public void SendMessage(string methodName, object value = null, SendMessageOptions options = 0) => Host.Message(new[] { this }, methodName, value, options);
+    public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Host.Message(new[] { this }, methodName, value, options);
     public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
-    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = 0) => Host.Message(Ancestors(), methodName, value, options);
+    public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => Host.Message(Ancestors(), methodName, value, options);
 
     static IEnumerable<GameObject> Active => Host.s_objects.Where(g => !g.m_destroyed && g.activeInHierarchy);
     public static GameObject Find(string name) => Active.FirstOrDefault(g => g.m_name == name);

@@ -20,8 +20,8 @@ public static class SceneManager
     public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
     public static Scene GetActiveScene() => s_active;
-    public static void LoadScene(string sceneName, LoadSceneMode mode = 0) => Request(sceneName, mode, null);
-    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = 0) => Request(sceneName, mode, new AsyncOperation());
+    public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(sceneName, mode, null);
+    public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Request(sceneName, mode, new AsyncOperation());
 
     static AsyncOperation Request(string name, LoadSceneMode mode, AsyncOperation op)
     {
