@@ -186,17 +186,17 @@ public class ProjectileWeapon : Weapon
             // The offset is added to the unnormalised aim vector, so the same Accuracy deflects
             // less toward far targets. For offset 0.1, an aim length of 10 gives about 0.6 degrees
             // and a length of 1 gives about 5.7.
-            Vector3 dir2 = dir + new Vector3(Random.Range(-Accuracy, Accuracy), Random.Range(-Accuracy, Accuracy), Random.Range(-Accuracy, Accuracy));
+            Vector3 spreadDir = dir + new Vector3(Random.Range(-Accuracy, Accuracy), Random.Range(-Accuracy, Accuracy), Random.Range(-Accuracy, Accuracy));
 
             GameObject proj = PoolManager.Spawn(ProjectileName);
             // Only ServerSide projectiles receive the view ID allocated in TriggerWeapon.
             if (ServerSide)
             {
-                proj.GetComponent<PSK_Projectile>().Setup(myOwner, pos, Quaternion.LookRotation(dir2), projectileID);
+                proj.GetComponent<PSK_Projectile>().Setup(myOwner, pos, Quaternion.LookRotation(spreadDir), projectileID);
             }
             else
             {
-                proj.GetComponent<PSK_Projectile>().Setup(myOwner, pos, Quaternion.LookRotation(dir2));
+                proj.GetComponent<PSK_Projectile>().Setup(myOwner, pos, Quaternion.LookRotation(spreadDir));
             }
 
             if( CrosshairTargetTrackingStrength > 0 && myOwner.MyCrosshairTargetID != -1)
