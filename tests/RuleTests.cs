@@ -5,7 +5,7 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// The rules the jobs rest on, called on the first commit's own methods in a built world.
+// The rules that play rests on, called on the game's own methods in a built world.
 public class RuleTests : GameTest
 {
     static Vector3 Spot(int i) => GameManager.instance.SpawnSpots[i].transform.position;

@@ -5,8 +5,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-// One test for each job of the plan, each driving the example's scenes and the game's own buttons and inputs.
-public class JobTests : GameTest
+// One test for each thing the game does, each driving the example's scenes and the game's own buttons and inputs.
+public class PlayTests : GameTest
 {
     static string Scene => SceneManager.GetActiveScene().name;
 
@@ -17,7 +17,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J01_StartBringsUpTheMenuWithStoredSettings()
+    public void StartBringsUpTheMenuWithStoredSettings()
     {
         PlayerPrefs.SetFloat("MasterVol", 0.3f);
         PlayerPrefs.SetFloat("game_lookSensitivity", 0.8f);
@@ -38,7 +38,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J02_FirstPlayRunsTheTutorialThenThePicker()
+    public void FirstPlayRunsTheTutorialThenThePicker()
     {
         Server();
         Menu(tutorialDone: false);
@@ -54,7 +54,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J03_WithoutLanPlayGoesOffline()
+    public void WithoutLanPlayGoesOffline()
     {
         Menu();
         Run("net offline", "click Play", "wait 0.5");
@@ -68,7 +68,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J04_SecondPlayerFindsTheFirstPlayersMatch()
+    public void SecondPlayerFindsTheFirstPlayersMatch()
     {
         Server();
         using var peer = Peer.InLobby();
@@ -93,7 +93,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J05_EnteringAMatchSpawnsTheStoredLoadout()
+    public void EnteringAMatchSpawnsTheStoredLoadout()
     {
         PlayerPrefs.SetInt("CurrChar", 1);
         PlayerPrefs.SetInt("CurrWeap", 2);
@@ -110,7 +110,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J06_ShootingSpendsAmmoHitsAndReloads()
+    public void ShootingSpendsAmmoHitsAndReloads()
     {
         Match();
         Run("hold trigger 0.5", "wait 1");
@@ -129,7 +129,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J07_MeleeLandsOncePerSwingAtItsRate()
+    public void MeleeLandsOncePerSwingAtItsRate()
     {
         PlayerPrefs.SetInt("CurrWeap", 1);
         var me = Match();
@@ -142,7 +142,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J08_Key1AndTheScrollWheelSwitchWeapons()
+    public void Key1AndTheScrollWheelSwitchWeapons()
     {
         var me = Match();
         me.photonView.RPC("rpcAddWeapon", PhotonTargets.All, 3);
@@ -183,7 +183,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J09_DamageDeathScoreAndRespawnBetweenTwoPlayers()
+    public void DamageDeathScoreAndRespawnBetweenTwoPlayers()
     {
         Server();
         using var peer = Duel();
@@ -198,7 +198,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J11_GoalScoreEndsTheDeathMatchForEveryone()
+    public void GoalScoreEndsTheDeathMatchForEveryone()
     {
         Server();
         using var peer = Duel();
@@ -213,7 +213,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J14_MasterHandsOffOnBadPingAndFocusAndLeaversAreCleared()
+    public void MasterHandsOffOnBadPingAndFocusAndLeaversAreCleared()
     {
         Server();
         using var peer = Duel();
@@ -226,7 +226,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J10_HazardsHurt()
+    public void HazardsHurt()
     {
         var me = Match();
         Place(me, Find<DamageZone>("Spikes").transform.position);
@@ -246,7 +246,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J12_SurvivalWavesUntilTheEnd()
+    public void SurvivalWavesUntilTheEnd()
     {
         Match("Survival");
         Assert.True(Until(() => Printed.Contains("Banner: Wave 1"), 7));
@@ -268,7 +268,7 @@ public class JobTests : GameTest
 
     // Player 2 here, in the Survival room of player 1 (the master): a death at exactly 0 HP is revived with the next wave.
     [Fact]
-    public void J12_ASecondPlayerWhoDiesIsRevivedWithTheNextWave()
+    public void ASecondPlayerWhoDiesIsRevivedWithTheNextWave()
     {
         Server();
         using var peer = Peer.InLobby();
@@ -293,7 +293,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J13_PauseMouseQuitAndInactivity()
+    public void PauseMouseQuitAndInactivity()
     {
         Match();
         Run("key P", "wait 0.1");
@@ -310,7 +310,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J13_ConnectionFailureReturnsHome()
+    public void ConnectionFailureReturnsHome()
     {
         Server();
         Menu(tutorialDone: false);
@@ -321,7 +321,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J15_PickupsApplyAndRespawn()
+    public void PickupsApplyAndRespawn()
     {
         var me = Match();
         me.MyHp = 30;
@@ -342,7 +342,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J16_AimAssistPullsTowardsTheTarget()
+    public void AimAssistPullsTowardsTheTarget()
     {
         var me = Match();
         Place(me, new Vector3(0, 0, -10));
@@ -362,7 +362,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J17_MenuPagesEscapeAndRewards()
+    public void MenuPagesEscapeAndRewards()
     {
         Menu();
         GAME.instance.SetGameMode(GameType.DeathMatch);
@@ -386,7 +386,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J18_SettingsAreSavedAndAppliedOnEachLoad()
+    public void SettingsAreSavedAndAppliedOnEachLoad()
     {
         Menu();
         Run("click Options", "click VolumeLow", "click SensitivityHigh", "click CloseOptions");
@@ -404,7 +404,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J19_PurchaseAnswersUnpaid()
+    public void PurchaseAnswersUnpaid()
     {
         Menu();
         Assert.True(Until(() => GlobalVals.IAPInitialized, 2));
@@ -415,7 +415,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J20_InterstitialOnReturnUnlessNoAdsAndNotInactivity()
+    public void InterstitialOnReturnUnlessNoAdsAndNotInactivity()
     {
         var me = Match();
         Run("click Pause", "click Quit", "wait 0.2");
@@ -433,7 +433,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J21_EffectsAndWidgets()
+    public void EffectsAndWidgets()
     {
         Run("scene Loading", "wait 0.1");
         Assert.InRange(Find<SE_LoadSceneOnAwake>().m_ProgressBar.fillAmount, 0.1f, 0.8f);
@@ -467,7 +467,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J23_WallsStopAWalkAndAJumpLandsBackOnTheFloor()
+    public void WallsStopAWalkAndAJumpLandsBackOnTheFloor()
     {
         var me = Match();
         Place(me, new Vector3(25, 0, 0), 90);
@@ -480,7 +480,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void J22_PskDemoFiresScrollsAndLooks()
+    public void PskDemoFiresScrollsAndLooks()
     {
         Run("scene PSKDemo", "wait 0.2");
         var label = Find<psk_demo_weaponManager>().WeaponName;
